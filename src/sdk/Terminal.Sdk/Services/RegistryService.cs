@@ -14,10 +14,10 @@ namespace Terminal.Sdk.Services
             object result = null;
             using (RegistryKey local = Registry.LocalMachine)
             {
-                using (RegistryKey soft = local.CreateSubKey("SOFTWARE\\WOW6432Node\\BraleRia\\UpdateSystem"))
+                using (RegistryKey soft = local.OpenSubKey("SOFTWARE\\WOW6432Node\\BraleRia\\UpdateSystem"))
                 {
-                    result = soft.GetValue(key, value);
-                    soft.Flush();
+                    result = soft?.GetValue(key, value) ?? value;
+                    soft?.Flush();
                 }
                 local.Flush();
             }
