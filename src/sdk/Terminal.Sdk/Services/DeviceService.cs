@@ -41,14 +41,14 @@ namespace Terminal.Sdk.Services
 
                 byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-                SHA256 sHA256 = new SHA256Managed();
-                string ss = Convert.ToBase64String(sHA256.ComputeHash(bytes));
+                SHA256 sha256 = new SHA256Managed();
+                string hash = Convert.ToBase64String(sha256.ComputeHash(bytes));
 
-                Random ran = new Random(ss.GetHashCode());
-                byte[] bytes2 = new byte[16];
-                ran.NextBytes(bytes2);
+                Random random = new Random(hash.GetHashCode());
+                byte[] guidBytes = new byte[16];
+                random.NextBytes(guidBytes);
 
-                return new Guid(bytes2);
+                return new Guid(guidBytes);
             }
             catch (Exception ex)
             {
@@ -68,8 +68,8 @@ namespace Terminal.Sdk.Services
                 string s = TryGetRegestryDeviceKey(guid.ToString());
                 byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-                SHA256 sHA256 = new SHA256Managed();
-                return Convert.ToBase64String(sHA256.ComputeHash(bytes));
+                SHA256 sha256 = new SHA256Managed();
+                return Convert.ToBase64String(sha256.ComputeHash(bytes));
             }
             catch (Exception ex)
             {
@@ -84,8 +84,8 @@ namespace Terminal.Sdk.Services
                 string s = TryGetBIOSSerialNumber();
                 byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-                SHA256 sHA256 = new SHA256Managed();
-                return Convert.ToBase64String(sHA256.ComputeHash(bytes));
+                SHA256 sha256 = new SHA256Managed();
+                return Convert.ToBase64String(sha256.ComputeHash(bytes));
             }
             catch (Exception ex)
             {
@@ -251,13 +251,13 @@ namespace Terminal.Sdk.Services
             try
             {
                 string query = "SELECT * FROM " + className;
-                using (var Search = new ManagementObjectSearcher(query))
+                using (var searcher = new ManagementObjectSearcher(query))
                 {
-                    using (var Object = Search.Get().OfType<ManagementObject>().FirstOrDefault())
+                    using (var managementObject = searcher.Get().OfType<ManagementObject>().FirstOrDefault())
                     {
-                        if (Object != null)
+                        if (managementObject != null)
                         {
-                            var result = func(new DeviceObject() { ManagementObject = Object });
+                            var result = func(new DeviceObject() { ManagementObject = managementObject });
                             _logger.Information("[Debug] Найдено устройство: {@Device}.\n  Для поиска использован запрос: {Query}", result, query);
                             return result;
                         }
@@ -278,14 +278,14 @@ namespace Terminal.Sdk.Services
         {
             try
             {
-                using (var Search = new ManagementObjectSearcher(queryString))
+                using (var searcher = new ManagementObjectSearcher(queryString))
                 {
-                    using (var Object = Search.Get().OfType<ManagementObject>().FirstOrDefault())
+                    using (var managementObject = searcher.Get().OfType<ManagementObject>().FirstOrDefault())
                     {
-                        if (Object != null)
+                        if (managementObject != null)
                         {
-                            _logger.Information("[Debug] Найдено устройство: {@Device}. Для поиска использован запрос: {Query}", Object, queryString);
-                            return Object["SerialNumber"].ToString();
+                            _logger.Information("[Debug] Найдено устройство: {@Device}. Для поиска использован запрос: {Query}", managementObject, queryString);
+                            return managementObject["SerialNumber"].ToString();
                         }
                         else
                         {
