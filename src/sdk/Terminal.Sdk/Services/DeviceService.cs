@@ -64,8 +64,7 @@ namespace Terminal.Sdk.Services
         {
             try
             {
-                Guid guid = Guid.Empty;
-                string s = TryGetRegestryDeviceKey(guid.ToString());
+                string s = TryGetRegestryDeviceKey(Guid.Empty.ToString());
                 byte[] bytes = Encoding.UTF8.GetBytes(s);
 
                 SHA256 sha256 = new SHA256Managed();

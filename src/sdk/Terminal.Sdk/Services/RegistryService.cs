@@ -23,7 +23,7 @@ namespace Terminal.Sdk.Services
             }
             return result;
         }
-        public void Write(string key, string value) => Write(key, (object)value, RegistryValueKind.String);
+        public void Write(string key, string value) => Write(key, value, RegistryValueKind.String);
         public void Write(string key, object value, RegistryValueKind kind)
         {
             using (RegistryKey local = Registry.LocalMachine)
